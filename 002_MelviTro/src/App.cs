@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading;
 using System.Windows;
 using System.Windows.Markup;
+using GallaNia.Base;
 using MelviTro.Base;
 
 namespace MelviTro

@@ -11,6 +11,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
+using GallaNia.Base;
 using MelviTro.Base;
 
 namespace MelviTro

@@ -1,3 +1,5 @@
+using GallaNia.Base;
+
 namespace MelviTro.Base
 {
   public class ItemModel : ModelBase
