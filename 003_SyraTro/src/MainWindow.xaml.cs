@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Runtime.InteropServices;
+using GallaNia.Base;
 using SyraTro.Base;
 using System.Windows.Media;
 using System.Windows.Controls;

@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Collections.ObjectModel;
 using System.Threading;
 using System.Security.AccessControl;
+using GallaNia.Base;
 using SyraTro.Base;
 using System.Windows;
 using System.Windows.Threading;
