@@ -29,6 +29,7 @@ namespace SuiteTests
         {
             try
             {
+                Registry.CurrentUser.DeleteSubKeyTree(REGISTRYPath, false);
                 using (RegistryKey key = Registry.CurrentUser.CreateSubKey(REGISTRYPath))
                 {
                     Assert.Equal(string.Empty, Read(ListItemName.CPU));
