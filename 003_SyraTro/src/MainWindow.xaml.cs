@@ -173,6 +173,7 @@ namespace SyraTro
                 SetProcessDPIAware();
                 var desktop = GetDC(IntPtr.Zero);
                 iWidth = GetDeviceCaps(desktop, LOGPIXELSX);
+                ReleaseDC(IntPtr.Zero, desktop);
                 // Converts to a percentage: 120 / 96 * 100 = 125. The value is only logged.
                 iWidth = (int)(iWidth / 96f * 100f);
                 LogHelper.Write(String.Format("Current DPI:{0}%", iWidth));
@@ -186,6 +187,9 @@ namespace SyraTro
 
         [DllImport("user32", EntryPoint = "GetDC")]
         private static extern IntPtr GetDC(IntPtr ptr);
+
+        [DllImport("user32", EntryPoint = "ReleaseDC")]
+        private static extern int ReleaseDC(IntPtr hWnd, IntPtr hDC);
 
         [DllImport("user32.dll", EntryPoint = "SetProcessDPIAware")]
         internal static extern bool SetProcessDPIAware();

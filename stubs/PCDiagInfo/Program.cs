@@ -1,8 +1,7 @@
 // Stand-in for the product's diagnostic helper program, which is not in this repository. SyraTro
 // runs it beside its own exe: with no argument it writes what it measures to the registry key that
-// SyraTro reads; with any argument it writes the same items to a file, a line each. SyraTro passes
-// the chosen path unquoted, so a path with a space arrives as several arguments: they are joined
-// with one space to give the path back. It measures only what .NET Framework gives without
+// SyraTro reads; with an argument, the path that SyraTro passes quoted, it writes the same items to
+// that file, a line each. It measures only what .NET Framework gives without
 // Windows-only calls, so it runs under Mono too; the items it cannot measure are left out.
 using System;
 using System.Collections.Generic;
@@ -22,7 +21,7 @@ namespace PCDiagInfo
             List<KeyValuePair<string, string>> items = Measure();
             if (args.Length > 0)
             {
-                File.WriteAllLines(string.Join(" ", args), items.Select(item => item.Key + ": " + item.Value));
+                File.WriteAllLines(args[0], items.Select(item => item.Key + ": " + item.Value));
                 return 0;
             }
 

@@ -200,8 +200,11 @@ namespace SyraTro.ViewModel
         private void OpenDeviceManager()
         {
             // cmd.exe starts devmgmt.msc through its file association with no console window
-            // shown. The trailing "exit" ends the hidden shell.
+            // shown. The trailing "exit" ends the hidden shell, and its exit releases the process
+            // and its pipes.
             Process process = new Process();
+            process.EnableRaisingEvents = true;
+            process.Exited += (sender, e) => process.Dispose();
             process.StartInfo.FileName = "cmd.exe";
             process.StartInfo.UseShellExecute = false;
             process.StartInfo.CreateNoWindow = true;
@@ -249,16 +252,17 @@ namespace SyraTro.ViewModel
                     {
                         return;
                     }
-                    // The check is case-sensitive. A name without ".txt" loses every dot and gets
-                    // ".txt" added: "report.log" becomes "reportlog.txt".
-                    if (!file.FileName.EndsWith(".txt"))
+                    // The check ignores case. A name without ".txt" loses the dots of its file name,
+                    // not of its folders, and gets ".txt" added: "report.log" becomes "reportlog.txt".
+                    if (!file.FileName.EndsWith(".txt", StringComparison.OrdinalIgnoreCase))
                     {
-                        file.FileName = file.FileName.Replace(".", string.Empty) + ".txt";
+                        file.FileName = Path.Combine(Path.GetDirectoryName(file.FileName), Path.GetFileName(file.FileName).Replace(".", string.Empty) + ".txt");
                     }
-                    // The helper program writes the file. It is run again with the chosen path as
-                    // its only argument, and this handler does not wait for it.
+                    // The helper program writes the file. It is run again with the chosen path,
+                    // quoted so that a space keeps it one argument, and this handler does not wait
+                    // for it.
                     string toExeFullPath = Directory.GetParent(Process.GetCurrentProcess().MainModule.FileName).FullName+Path.DirectorySeparatorChar + App.EXENAME;
-                    Process.Start(toExeFullPath, file.FileName);
+                    Process.Start(toExeFullPath, "\"" + file.FileName + "\"");
                 };
                 file.ShowDialog();
             }
@@ -289,6 +293,9 @@ namespace SyraTro.ViewModel
             catch (Exception ex)
             {
                 LogHelper.WriteException(ex);
+                // A helper that cannot start still ends the wait: the list is built from what the
+                // registry holds.
+                ToReadRegistry();
             }
         }
 
@@ -381,6 +388,14 @@ namespace SyraTro.ViewModel
             catch (Exception ex)
             {
                 LogHelper.WriteException(ex);
+            }
+            finally
+            {
+                // Each call opens its own handle, so each call closes it.
+                if (registryKey != null)
+                {
+                    registryKey.Close();
+                }
             }
             return strResult;
         }
