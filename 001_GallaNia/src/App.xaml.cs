@@ -91,15 +91,23 @@ namespace GallaNia
                         {
                             continue;
                         }
-                        // Reading MainModule of another process can throw; an
-                        // AccessViolationException is logged and the loop moves on to the next
-                        // process.
+                        // Reading MainModule of another process can throw; an access violation, a
+                        // denied access, a bitness mismatch or an exited process is logged and the
+                        // loop moves on to the next process.
                         if (process.MainModule.ModuleName.ToUpper() == cur_process.MainModule.ModuleName.ToUpper())
                         {
                             return process;
                         }
                     }
                     catch (AccessViolationException ex)
+                    {
+                        LogHelper.WriteException(ex);
+                    }
+                    catch (System.ComponentModel.Win32Exception ex)
+                    {
+                        LogHelper.WriteException(ex);
+                    }
+                    catch (InvalidOperationException ex)
                     {
                         LogHelper.WriteException(ex);
                     }
@@ -205,7 +213,10 @@ namespace GallaNia
                     currentLanguage = str.ToString();
                     if (File.Exists(filePath))
                     {
-                        langResource = XamlReader.Load(new FileStream(filePath, FileMode.Open, FileAccess.Read)) as ResourceDictionary;
+                        using (FileStream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
+                        {
+                            langResource = XamlReader.Load(stream) as ResourceDictionary;
+                        }
                     }                    
 
                     // Covers both a missing file and a file whose root is not a

@@ -194,12 +194,12 @@ namespace GallaNia
 
             //プライマリモニタ
             {
-                // The scale is physical width over WPF work-area width. For example, 1920 / 1536 =
+                // The scale is physical width over WPF screen width. For example, 1920 / 1536 =
                 // 1.25.
                 App.DEVMODE devmode = new App.DEVMODE();
                 App.EnumDisplaySettings(null, ENUM_CURRENT_SETTINGS, ref devmode);
                 //スケーリング値
-                dDpi = ((devmode.dmPelsWidth / SystemParameters.WorkArea.Width) * 1D);
+                dDpi = ((devmode.dmPelsWidth / SystemParameters.PrimaryScreenWidth) * 1D);
             }
 
             // Must follow the dDpi assignment, because UpdateWindow divides by it.
@@ -440,6 +440,7 @@ namespace GallaNia
                 // dpi値をキャプチャー
                 m_nDpiValueX = GetDeviceCaps(hdc, LOGPIXELSX);
                 m_nDpiValueY = GetDeviceCaps(hdc, LOGPIXELSY);
+                ReleaseDC(IntPtr.Zero, hdc);
             }
             catch (Exception ex)
             {

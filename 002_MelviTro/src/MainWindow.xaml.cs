@@ -174,7 +174,7 @@ namespace MelviTro
       this.Activate();
       App.DEVMODE lpDevMode = new App.DEVMODE();
       App.EnumDisplaySettings((string) null, -1, ref lpDevMode);
-      this.dDpi = (double) lpDevMode.dmPelsWidth / (double) SystemParameters.WorkArea.Width * 1.0;
+      this.dDpi = (double) lpDevMode.dmPelsWidth / (double) SystemParameters.PrimaryScreenWidth * 1.0;
       this.UpdateWindow();
       if (!this.IsInHouseMudule())
         this.CoolingDiag.Visibility = Visibility.Hidden;

@@ -34,7 +34,7 @@ namespace SyraTro
         private const int ENUM_CURRENT_SETTINGS = -1;
         private HwndSource hwndSource;
         /// <summary>
-        /// Physical screen width divided by WPF work-area width. UpdateWindow uses it to turn
+        /// Physical screen width divided by WPF screen width. UpdateWindow uses it to turn
         /// pixels into device-independent units.
         /// </summary>
         private double dDpi = 1;     //when less 100 larger 1 and equal 100 equal 1;
@@ -75,8 +75,8 @@ namespace SyraTro
                 EnumVisual(listView);
                 var defaultDevMode = new App.DEVMODE();
                 App.EnumDisplaySettings(null, ENUM_CURRENT_SETTINGS, ref defaultDevMode);
-                // For example, 1920 physical pixels over a 1536-unit work area gives 1.25.
-                dDpi = (double)defaultDevMode.dmPelsWidth / SystemParameters.WorkArea.Width * (1d);//When DPI 100% is 1
+                // For example, 1920 physical pixels over a 1536-unit screen gives 1.25.
+                dDpi = (double)defaultDevMode.dmPelsWidth / SystemParameters.PrimaryScreenWidth * (1d);//When DPI 100% is 1
                 UpdateWindow();
             };
         }
