@@ -84,6 +84,14 @@ namespace MelviTro
           {
             LogHelper.WriteException((Exception) ex);
           }
+          catch (System.ComponentModel.Win32Exception ex)
+          {
+            LogHelper.WriteException((Exception) ex);
+          }
+          catch (InvalidOperationException ex)
+          {
+            LogHelper.WriteException((Exception) ex);
+          }
         }
       }
       catch (NullReferenceException ex)
@@ -142,7 +150,10 @@ namespace MelviTro
         string str = Directory.GetParent(Process.GetCurrentProcess().MainModule.FileName).FullName + Path.DirectorySeparatorChar.ToString() + "LangString" + Path.DirectorySeparatorChar.ToString() + buf.ToString() + ".xaml";
         App.currentLanguage = buf.ToString();
         if (File.Exists(str))
-          resourceDictionary = XamlReader.Load((Stream) new FileStream(str, FileMode.Open, FileAccess.Read)) as ResourceDictionary;
+        {
+          using (FileStream fileStream = new FileStream(str, FileMode.Open, FileAccess.Read))
+            resourceDictionary = XamlReader.Load((Stream) fileStream) as ResourceDictionary;
+        }
         if (resourceDictionary == null)
           resourceDictionary = Application.LoadComponent(new Uri("LangString\\DefaultLanuage.xaml", UriKind.Relative)) as ResourceDictionary;
         if (this.Resources.MergedDictionaries.Count > 0)

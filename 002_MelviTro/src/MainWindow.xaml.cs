@@ -295,7 +295,8 @@ namespace MelviTro
 
     private bool IsInHouseMudule()
     {
-      return !(Registry.LocalMachine.OpenSubKey("SYSTEM\\\\CurrentControlSet\\\\Enum\\\\ACPI\\\\GARDAVAN6208", RegistryKeyPermissionCheck.Default, System.Security.AccessControl.RegistryRights.ExecuteKey) == (RegistryKey) null);
+      using (RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("SYSTEM\\\\CurrentControlSet\\\\Enum\\\\ACPI\\\\GARDAVAN6208", RegistryKeyPermissionCheck.Default, System.Security.AccessControl.RegistryRights.ExecuteKey))
+        return !(registryKey == (RegistryKey) null);
     }
 
     private void GetDeviceDPI()
@@ -306,6 +307,7 @@ namespace MelviTro
         IntPtr dc = MainWindow.GetDC(IntPtr.Zero);
         this.m_nDpiValueX = MainWindow.GetDeviceCaps(dc, 88);
         this.m_nDpiValueY = MainWindow.GetDeviceCaps(dc, 90);
+        MainWindow.ReleaseDC(IntPtr.Zero, dc);
       }
       catch (Exception ex)
       {
