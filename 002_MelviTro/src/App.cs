@@ -66,7 +66,7 @@ namespace MelviTro
         Process currentProcess = Process.GetCurrentProcess();
         Process[] processesByName = Process.GetProcessesByName(currentProcess.ProcessName);
         if (processesByName == null || processesByName.Length == 0)
-          return (Process) null;
+          return null;
         foreach (Process process in processesByName)
         {
           try
@@ -82,23 +82,23 @@ namespace MelviTro
           }
           catch (AccessViolationException ex)
           {
-            LogHelper.WriteException((Exception) ex);
+            LogHelper.WriteException(ex);
           }
           catch (System.ComponentModel.Win32Exception ex)
           {
-            LogHelper.WriteException((Exception) ex);
+            LogHelper.WriteException(ex);
           }
           catch (InvalidOperationException ex)
           {
-            LogHelper.WriteException((Exception) ex);
+            LogHelper.WriteException(ex);
           }
         }
       }
       catch (NullReferenceException ex)
       {
-        LogHelper.WriteException((Exception) ex);
+        LogHelper.WriteException(ex);
       }
-      return (Process) null;
+      return null;
     }
 
     public void Dispose()
@@ -140,35 +140,35 @@ namespace MelviTro
 
     private void LoadLanguage()
     {
-      ResourceDictionary resourceDictionary = (ResourceDictionary) null;
-      IntPtr num = App.LoadLibrary("GardavanMUILang.dll");
-      if (IntPtr.Zero == num)
+      ResourceDictionary resourceDictionary = null;
+      IntPtr hLib = App.LoadLibrary("GardavanMUILang.dll");
+      if (IntPtr.Zero == hLib)
         return;
       StringBuilder buf = new StringBuilder(10);
-      if (App.LoadString(num, 101U, buf, 10) != 0)
+      if (App.LoadString(hLib, 101U, buf, 10) != 0)
       {
-        string str = Directory.GetParent(Process.GetCurrentProcess().MainModule.FileName).FullName + Path.DirectorySeparatorChar.ToString() + "LangString" + Path.DirectorySeparatorChar.ToString() + buf.ToString() + ".xaml";
+        string filePath = Directory.GetParent(Process.GetCurrentProcess().MainModule.FileName).FullName + Path.DirectorySeparatorChar.ToString() + "LangString" + Path.DirectorySeparatorChar.ToString() + buf.ToString() + ".xaml";
         App.currentLanguage = buf.ToString();
-        if (File.Exists(str))
+        if (File.Exists(filePath))
         {
-          using (FileStream fileStream = new FileStream(str, FileMode.Open, FileAccess.Read))
-            resourceDictionary = XamlReader.Load((Stream) fileStream) as ResourceDictionary;
+          using (FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
+            resourceDictionary = XamlReader.Load(fileStream) as ResourceDictionary;
         }
         if (resourceDictionary == null)
-          resourceDictionary = Application.LoadComponent(new Uri("LangString\\DefaultLanuage.xaml", UriKind.Relative)) as ResourceDictionary;
+          resourceDictionary = Application.LoadComponent(new Uri(DefaultLangPath, UriKind.Relative)) as ResourceDictionary;
         if (this.Resources.MergedDictionaries.Count > 0)
           this.Resources.MergedDictionaries.Clear();
         this.Resources.MergedDictionaries.Add(Application.LoadComponent(new Uri("Resource\\ResouceDictionary.xaml", UriKind.Relative)) as ResourceDictionary);
         this.Resources.MergedDictionaries.Add(resourceDictionary);
       }
-      App.FreeLibrary(num);
+      App.FreeLibrary(hLib);
     }
 
     public struct DEVMODE
     {
       private const int CCHDEVICENAME = 32;
       private const int CCHFORMNAME = 32;
-      [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
+      [MarshalAs(UnmanagedType.ByValTStr, SizeConst = CCHDEVICENAME)]
       public string dmDeviceName;
       public short dmSpecVersion;
       public short dmDriverVersion;
@@ -184,7 +184,7 @@ namespace MelviTro
       public short dmYResolution;
       public short dmTTOption;
       public short dmCollate;
-      [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
+      [MarshalAs(UnmanagedType.ByValTStr, SizeConst = CCHFORMNAME)]
       public string dmFormName;
       public short dmLogPixels;
       public int dmBitsPerPel;

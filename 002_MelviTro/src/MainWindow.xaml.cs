@@ -83,39 +83,39 @@ namespace MelviTro
     {
       this.InitializeComponent();
       this.Topmost = true;
-      this.AddHandler(ToggleButton.CheckedEvent, (Delegate) new RoutedEventHandler(this.AcceptRadioButton_Checked));
+      this.AddHandler(ToggleButton.CheckedEvent, new RoutedEventHandler(this.AcceptRadioButton_Checked));
       this.MouseLeftButtonDown += new MouseButtonEventHandler(this.MainWindow_MouseLeftButtonDown);
       this.Loaded += new RoutedEventHandler(this.MainWindow_Loaded);
-      this.borderHeader.TouchDown += (EventHandler<TouchEventArgs>) ((sender, e) => e.Handled = true);
-      this.borderHeader.TouchEnter += (EventHandler<TouchEventArgs>) ((sender, e) => e.Handled = true);
-      this.borderHeader.TouchMove += (EventHandler<TouchEventArgs>) ((sender, e) => e.Handled = true);
+      this.borderHeader.TouchDown += (sender, e) => e.Handled = true;
+      this.borderHeader.TouchEnter += (sender, e) => e.Handled = true;
+      this.borderHeader.TouchMove += (sender, e) => e.Handled = true;
       if (this.DisclaimeViewr.Text.Contains("\\r\\n"))
         this.DisclaimeViewr.Text = this.DisclaimeViewr.Text.Replace("\\r\\n", "\r\n");
       if (App.CurrentLanguage == "ja-JP")
-        this.DisclaimeViewr.FontFamily = new FontFamily("Meiryo");
+        this.DisclaimeViewr.FontFamily = new FontFamily(JpFontfmaily);
       this.GetDeviceDPI();
       ImageBrush imageBrush;
       switch (this.m_nDpiValueX)
       {
-        case 120:
-          imageBrush = Application.Current.TryFindResource((object) "icon_title_125") as ImageBrush;
+        case DPI_125_PERCENT:
+          imageBrush = Application.Current.TryFindResource("icon_title_125") as ImageBrush;
           break;
-        case 144:
-          imageBrush = Application.Current.TryFindResource((object) "icon_title_150") as ImageBrush;
+        case DPI_150_PERCENT:
+          imageBrush = Application.Current.TryFindResource("icon_title_150") as ImageBrush;
           break;
-        case 192:
-          imageBrush = Application.Current.TryFindResource((object) "icon_title_200") as ImageBrush;
+        case DPI_200_PERCENT:
+          imageBrush = Application.Current.TryFindResource("icon_title_200") as ImageBrush;
           break;
-        case 216:
-          imageBrush = Application.Current.TryFindResource((object) "icon_title_225") as ImageBrush;
+        case DPI_225_PERCENT:
+          imageBrush = Application.Current.TryFindResource("icon_title_225") as ImageBrush;
           break;
         default:
-          imageBrush = Application.Current.TryFindResource((object) "LeftPanelIcon") as ImageBrush;
+          imageBrush = Application.Current.TryFindResource("LeftPanelIcon") as ImageBrush;
           break;
       }
       if (imageBrush != null)
-        this.LeftPanelPicture.Background = (Brush) imageBrush;
-      this.DataContext = (object) this;
+        this.LeftPanelPicture.Background = imageBrush;
+      this.DataContext = this;
       this.LoadList();
       this.Activate();
     }
@@ -123,15 +123,14 @@ namespace MelviTro
     protected override void OnSourceInitialized(EventArgs e)
     {
       base.OnSourceInitialized(e);
-      (PresentationSource.FromVisual((Visual) this) as HwndSource).AddHook(new HwndSourceHook(this.WndProc));
+      (PresentationSource.FromVisual(this) as HwndSource).AddHook(new HwndSourceHook(this.WndProc));
     }
 
     private IntPtr WndProc(IntPtr hwnd, int msg, IntPtr winParam, IntPtr ptrParam, ref bool handled)
     {
-      int num = msg;
-      if (num != 26)
+      if (msg != 26)
       {
-        if (num == 126)
+        if (msg == 126)
         {
           this.MaxWidth += 1.0;
           this.Width += 1.0;
@@ -148,11 +147,11 @@ namespace MelviTro
     private void UpdateWindow()
     {
       App.DEVMODE lpDevMode = new App.DEVMODE();
-      App.EnumDisplaySettings((string) null, -1, ref lpDevMode);
+      App.EnumDisplaySettings(null, ENUM_CURRENT_SETTINGS, ref lpDevMode);
       int dmPelsWidth = lpDevMode.dmPelsWidth;
       int dmPelsHeight = lpDevMode.dmPelsHeight;
-      this.Left = this.Width * this.dDpi <= (double) dmPelsWidth ? ((double) dmPelsWidth / this.dDpi - this.Width) / 2.0 : -10.0;
-      this.Top = this.Height * this.dDpi <= (double) dmPelsHeight ? ((double) dmPelsHeight / this.dDpi - this.Height) / 2.0 : -10.0;
+      this.Left = this.Width * this.dDpi <= dmPelsWidth ? (dmPelsWidth / this.dDpi - this.Width) / 2.0 : -10.0;
+      this.Top = this.Height * this.dDpi <= dmPelsHeight ? (dmPelsHeight / this.dDpi - this.Height) / 2.0 : -10.0;
     }
 
     private void LoadList()
@@ -164,7 +163,7 @@ namespace MelviTro
           ItemName = index.ToString(),
           Result = index
         });
-      this.RemindDayCombBox.ItemsSource = (System.Collections.IEnumerable) this.ItemList;
+      this.RemindDayCombBox.ItemsSource = this.ItemList;
       this.RemindDayCombBox.SelectedIndex = 6;
     }
 
@@ -173,8 +172,8 @@ namespace MelviTro
       this.Topmost = false;
       this.Activate();
       App.DEVMODE lpDevMode = new App.DEVMODE();
-      App.EnumDisplaySettings((string) null, -1, ref lpDevMode);
-      this.dDpi = (double) lpDevMode.dmPelsWidth / (double) SystemParameters.PrimaryScreenWidth * 1.0;
+      App.EnumDisplaySettings(null, ENUM_CURRENT_SETTINGS, ref lpDevMode);
+      this.dDpi = lpDevMode.dmPelsWidth / SystemParameters.PrimaryScreenWidth * 1.0;
       this.UpdateWindow();
       if (!this.IsInHouseMudule())
         this.CoolingDiag.Visibility = Visibility.Hidden;
@@ -186,11 +185,11 @@ namespace MelviTro
         return;
       RadioButton source = e.Source as RadioButton;
       if (source.Name == "RemindRadioButton")
-        this.activeValue = "1";
+        this.activeValue = REG_ACTIVE_VALUE_REMIND;
       else if (source.Name == "AcceptRadioButton")
-        this.activeValue = "2";
+        this.activeValue = REG_ACTIVE_VALUE_ACCEPT;
       else if (source.Name == "DeclineRadioButton")
-        this.activeValue = "0";
+        this.activeValue = REG_ACTIVE_VALUE_DECLINE;
       this.Button_OK.IsEnabled = true;
     }
 
@@ -222,23 +221,23 @@ namespace MelviTro
     {
       try
       {
-        if (this.activeValue == "1")
+        if (this.activeValue == REG_ACTIVE_VALUE_REMIND)
         {
-          this.SendMessageToTPCH("TPCHWMsg", "TPCHWarnMsg", 3075, (int) (this.RemindDayCombBox.SelectedItem as ItemModel).Result, 0);
+          this.SendMessageToTPCH(TPCHClassName, TPCHWindowName, MSG_ACTIVE_REMIND, (this.RemindDayCombBox.SelectedItem as ItemModel).Result, 0);
         }
         else
         {
-          if (this.activeValue == "2")
-            this.SendMessageToTPCH("TPCHWMsg", "TPCHWarnMsg", 3073, 0, 0);
-          if (this.activeValue == "0")
-            this.SendMessageToTPCH("TPCHWMsg", "TPCHWarnMsg", 3074, 0, 0);
+          if (this.activeValue == REG_ACTIVE_VALUE_ACCEPT)
+            this.SendMessageToTPCH(TPCHClassName, TPCHWindowName, MSG_ACTIVE_ACCEPT, 0, 0);
+          if (this.activeValue == REG_ACTIVE_VALUE_DECLINE)
+            this.SendMessageToTPCH(TPCHClassName, TPCHWindowName, MSG_ACTIVE_DECLINE, 0, 0);
         }
       }
       catch (Exception ex)
       {
         LogHelper.WriteException(ex);
       }
-      string path = this.ProgramFilesPath + "\\\\SOLVIMEX\\\\TPHM\\\\TPCHViewer.exe";
+      string path = this.ProgramFilesPath + TPHMViewerPath;
       if (File.Exists(path))
         Process.Start(path);
       this.Close();
@@ -246,7 +245,7 @@ namespace MelviTro
 
     private void ButtonCoolingPerformance_Click(object sender, RoutedEventArgs e)
     {
-      string path = this.ProgramFilesPathX86 + "\\\\SOLVIMEX\\\\CoolingChk\\\\TCCMain.exe";
+      string path = this.ProgramFilesPathX86 + CoolingPerformancePath;
       if (File.Exists(path))
         Process.Start(path);
       this.Close();
@@ -254,14 +253,14 @@ namespace MelviTro
 
     private void ButtonDiagnostic_Click(object sender, RoutedEventArgs e)
     {
-      string path = this.ProgramFilesPathX86 + "\\\\SOLVIMEX\\\\PCDiag\\\\GardavanPCDiag.exe";
+      string path = this.ProgramFilesPathX86 + DiagnosticPath;
       if (File.Exists(path))
         Process.Start(path);
     }
 
     private void ButtonAbout_Click(object sender, RoutedEventArgs e)
     {
-      string path = this.ProgramFilesPath + "\\\\SOLVIMEX\\\\TPHM\\\\GallaNia.exe";
+      string path = this.ProgramFilesPath + AboutPath;
       if (File.Exists(path))
         Process.Start(path);
       this.Close();
@@ -269,10 +268,10 @@ namespace MelviTro
 
     private void ButtonHelp_Click(object sender, RoutedEventArgs e)
     {
-      string str = this.ProgramFilesPath + "\\\\SOLVIMEX\\\\TPHM\\\\Lang\\\\";
+      string helpPath = this.ProgramFilesPath + HelpPath;
       if (App.CurrentLanguage.Length < 2)
         return;
-      string path = str + App.CurrentLanguage.Substring(0, 2) + "\\TPHMHelp.chm";
+      string path = helpPath + App.CurrentLanguage.Substring(0, 2) + "\\" + HelpFileName;
       if (!File.Exists(path))
         return;
       Process.Start(path);
@@ -280,23 +279,21 @@ namespace MelviTro
 
     private string ToGetResultFromRegistry(string key)
     {
-      string str = string.Empty;
-      string regByLocalMachineValue1 = RegistryHelper.GetRegByLocalMachineValue("SOFTWARE\\\\SOLVIMEX\\\\TPHM", key);
-      str = regByLocalMachineValue1;
+      string result = RegistryHelper.GetRegByLocalMachineValue(REGISTRYPath, key);
       for (int index = 1; index < int.MaxValue; ++index)
       {
-        string regByLocalMachineValue2 = RegistryHelper.GetRegByLocalMachineValue("SOFTWARE\\\\SOLVIMEX\\\\TPHM", key + index.ToString());
-        if (string.IsNullOrWhiteSpace(regByLocalMachineValue2))
+        string value = RegistryHelper.GetRegByLocalMachineValue(REGISTRYPath, key + index.ToString());
+        if (string.IsNullOrWhiteSpace(value))
           break;
-        str = !string.IsNullOrWhiteSpace(str) ? str + "\r" + regByLocalMachineValue2 : str + regByLocalMachineValue2 + "\r";
+        result = !string.IsNullOrWhiteSpace(result) ? result + "\r" + value : result + value + "\r";
       }
-      return str;
+      return result;
     }
 
     private bool IsInHouseMudule()
     {
-      using (RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("SYSTEM\\\\CurrentControlSet\\\\Enum\\\\ACPI\\\\GARDAVAN6208", RegistryKeyPermissionCheck.Default, System.Security.AccessControl.RegistryRights.ExecuteKey))
-        return !(registryKey == (RegistryKey) null);
+      using (RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(InhouseRegPath, RegistryKeyPermissionCheck.Default, System.Security.AccessControl.RegistryRights.ExecuteKey))
+        return !(registryKey == null);
     }
 
     private void GetDeviceDPI()
@@ -305,8 +302,8 @@ namespace MelviTro
       try
       {
         IntPtr dc = MainWindow.GetDC(IntPtr.Zero);
-        this.m_nDpiValueX = MainWindow.GetDeviceCaps(dc, 88);
-        this.m_nDpiValueY = MainWindow.GetDeviceCaps(dc, 90);
+        this.m_nDpiValueX = MainWindow.GetDeviceCaps(dc, LOGPIXELSX);
+        this.m_nDpiValueY = MainWindow.GetDeviceCaps(dc, LOGPIXELSY);
         MainWindow.ReleaseDC(IntPtr.Zero, dc);
       }
       catch (Exception ex)
@@ -332,10 +329,10 @@ namespace MelviTro
 
     public void SendMessageToTPCH(string className, string windowName, int Msg, int wParam, int lParam)
     {
-      int num = MainWindow.FindWindow(className, windowName);
-      if (num == 0)
+      int hwnd = MainWindow.FindWindow(className, windowName);
+      if (hwnd == 0)
         throw new Exception("Cold not find the window");
-      ((IntPtr) MainWindow.SendMessage(num, Msg, new IntPtr(wParam), new IntPtr(lParam))).ToInt64();
+      MainWindow.SendMessage(hwnd, Msg, new IntPtr(wParam), new IntPtr(lParam));
     }
   }
 }
