@@ -68,7 +68,7 @@ namespace SyraTro
 
             // Stays until the view model has filled the list and sets the cursor back to Arrow.
             Cursor = Cursors.Wait;
-            this.Loaded += (e, o) =>
+            this.Loaded += (sender, e) =>
             {
                 // Runs in Loaded because the list view's template parts exist only after it has
                 // loaded.
@@ -76,7 +76,7 @@ namespace SyraTro
                 var defaultDevMode = new App.DEVMODE();
                 App.EnumDisplaySettings(null, ENUM_CURRENT_SETTINGS, ref defaultDevMode);
                 // For example, 1920 physical pixels over a 1536-unit screen gives 1.25.
-                dDpi = (double)defaultDevMode.dmPelsWidth / SystemParameters.PrimaryScreenWidth * (1d);//When DPI 100% is 1
+                dDpi = defaultDevMode.dmPelsWidth / SystemParameters.PrimaryScreenWidth * (1d);//When DPI 100% is 1
                 UpdateWindow();
             };
         }
@@ -152,10 +152,10 @@ namespace SyraTro
             // whose background is set and is not the shared Transparent brush.
             if (((e.OriginalSource is Border) && (e.Source is ListView)))
             {
-                var temp = e.OriginalSource as Border;
-                if (!(temp.Background == null))
+                var border = e.OriginalSource as Border;
+                if (!(border.Background == null))
                 {
-                    if (temp.Background != Brushes.Transparent)
+                    if (border.Background != Brushes.Transparent)
                     {
                         e.Handled = false;
                     }

@@ -303,9 +303,9 @@ namespace SyraTro.ViewModel
         {
             try
             {
-                // Covers all 17 ListItemName values, 0 to 16. A new enum member needs this bound
-                // raised and a matching "ListItemName_" resource.
-                for (int i = 0; i <= 16; i++)
+                // Covers all 17 ListItemName values, 0 to IDE. A new enum member after IDE needs
+                // this bound moved to it and a matching "ListItemName_" resource.
+                for (int i = 0; i <= (int)ListItemName.IDE; i++)
                 {
                     ItemModel item = new ItemModel();
                     // The resource key is "ListItemName_" plus the enum name, e.g.
@@ -365,21 +365,21 @@ namespace SyraTro.ViewModel
                 registryKey = Registry.CurrentUser.OpenSubKey(REGISTRYPath, RegistryKeyPermissionCheck.Default, RegistryRights.ExecuteKey);
                 // A key with no values means the helper wrote nothing, so every row shows empty.
                 if (registryKey.ValueCount == 0) return string.Empty;
-                var strTemp = registryKey.GetValue(itemType.ToString());
-                strResult = strTemp == null ? string.Empty : strTemp.ToString();
+                var value = registryKey.GetValue(itemType.ToString());
+                strResult = value == null ? string.Empty : value.ToString();
                 // A single value named after the item wins. Otherwise numbered values CPU0, CPU1,
                 // … are joined until the first missing or blank one.
                 if (string.IsNullOrWhiteSpace(strResult))
                 {
                     for (int i = 0; i < int.MaxValue;i++)
                     {
-                        var strTemp1 = registryKey.GetValue(itemType + i.ToString());
-                        var strTemp2 = strTemp1 == null ? string.Empty : strTemp1.ToString();
-                        if (string.IsNullOrWhiteSpace(strTemp2)) break;
+                        var partValue = registryKey.GetValue(itemType + i.ToString());
+                        var part = partValue == null ? string.Empty : partValue.ToString();
+                        if (string.IsNullOrWhiteSpace(part)) break;
                         // For IDE, commas inside each part also become line breaks: "IDE0"="a,b"
                         // and "IDE1"="c" give "a\rb\rc". Other items keep their commas.
-                        if (itemType == ListItemName.IDE) strTemp2 = strTemp2.Replace(",", "\r");
-                        strResult += strTemp2 + "\r";
+                        if (itemType == ListItemName.IDE) part = part.Replace(",", "\r");
+                        strResult += part + "\r";
                     }
                     // Removes the separator left after the last part.
                     strResult = strResult.TrimEnd("\r".ToCharArray());
